@@ -9,7 +9,6 @@ using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Parameters;
 using ParametersManager.Valorizations.Attributes;
 using ATV71Dtm.Drive.DeviceServices.Common;
-using ATV71Dtm.Drive.DeviceServices.Common.Connect;
 
 namespace RsxDtm.OB.DeviceServices
 {

@@ -4,12 +4,6 @@ using System.Diagnostics;
 using System.Globalization;
 
 using DD.SysDev.Architecture;
-using DD.ProtMgr.Architecture;
-
-using AIOCategories = DD.ArchLyr.Common.AIO.AIOCategories;
-
-using FunctionsManager;
-using FunctionsManager.Architecture;
 
 using ProtocolsManager.Architecture;
 
@@ -17,14 +11,9 @@ using ParametersManager;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.Valorizations.Blocks;
-using ParametersManager.Valorizations.Functions;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Parameters;
-using ParametersManager.Valorizations.Tables;
-using ParametersManager.Valorizations.Tables.Axes;
-using ParametersManager.Valorizations.Tables.Vectors;
 
 using ATV71Dtm.Drive.DeviceServices.Common.Tools;
 using ATV71Dtm.Drive.DeviceServices.Common.Modbus;

@@ -321,25 +321,25 @@ namespace RsxDtm.OB.DeviceServices
                     WriteParameter(xmlWriter, "devicename", Resource.Devicename,
                         devicename);
 
-                    // ToString("X") adds no zero padding, so bytes 0, 128 and 10 print as
-                    // "0-80-A". Convert.ToInt32 throws FormatException on a non-numeric value.
+                    // Each byte prints as two hex digits, so bytes 0, 128 and 10 print as
+                    // "00-80-0A". Convert.ToInt32 throws FormatException on a non-numeric value.
                     int mac_address_one = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC1").GetAttribute("Value")).AsString());
-                    String Hex1 = mac_address_one.ToString("X");
+                    String Hex1 = mac_address_one.ToString("X2");
 
                     int mac_address_two = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC2").GetAttribute("Value")).AsString());
-                    String Hex2 = mac_address_two.ToString("X");
+                    String Hex2 = mac_address_two.ToString("X2");
 
                     int mac_address_three = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC3").GetAttribute("Value")).AsString());
-                    String Hex3 = mac_address_three.ToString("X");
+                    String Hex3 = mac_address_three.ToString("X2");
 
                     int mac_address_four = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC4").GetAttribute("Value")).AsString());
-                    String Hex4 = mac_address_four.ToString("X");
+                    String Hex4 = mac_address_four.ToString("X2");
 
                     int mac_address_five = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC5").GetAttribute("Value")).AsString());
-                    String Hex5 = mac_address_five.ToString("X");
+                    String Hex5 = mac_address_five.ToString("X2");
 
                     int mac_address_six = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC6").GetAttribute("Value")).AsString());
-                    String Hex6 = mac_address_six.ToString("X");
+                    String Hex6 = mac_address_six.ToString("X2");
 
                     WriteParameter(xmlWriter, "MACAddress", Resource.MACAddress,
                         String.Format("{0}-{1}-{2}-{3}-{4}-{5}", Hex1, Hex2, Hex3, Hex4, Hex5, Hex6));
@@ -858,7 +858,7 @@ namespace RsxDtm.OB.DeviceServices
                     }
                 }
 
-                WriteParameter(xmlWriter, "NMA" + i, "NM" + i + " " + Resource.ScanOutput + i,
+                WriteParameter(xmlWriter, "NMA" + i, "NM" + i + " " + Resource.ScanInput + i,
                     mnemo + " - " + (ramConfiguration.GetParameter("NMA" + i).GetAttribute("Value") as IAttribute).AsString() + " - " + longLabel);
             }
 

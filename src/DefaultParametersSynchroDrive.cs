@@ -34,14 +34,16 @@ namespace RsxDtm.OB.DeviceServices
 
         protected override object[] DoExecute(params object[] arguments)
         {
-            // Starts at true, so having no matching group or no connection still reports success.
-            bool res = true;
+            // Without a connection this reports false. Connected, it stays true when no model
+            // holds the group.
+            bool res = false;
 
             ParametersSynchro myConnect = new ParametersSynchro(Owner);
 
             myConnect.Connect();
             if (myConnect.ConnectionId != null)
             {
+                res = true;
                 IParametersManagerPort parameterManager = Owner.ParametersManager;
                 IList<IModel> models = parameterManager.GetModels();
                 foreach (IModel model in models)

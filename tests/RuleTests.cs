@@ -163,9 +163,8 @@ namespace RsxDtm.OB.DeviceServices.Tests
 
             XElement table = JobTests.Print(bench, "EtherNetIPCustom");
 
-            string[] values = new[] { "DATA_RATE", "DUPLEX_MODE", "EnableWeb", "EnableEmail", "FAULT_OCCURS", "WARNING_OCCURS", "EVENT_OCCURS", "CARD_OCCURS", "MACAddress", "EMAIL_ADDRESS" }
-                .Select(id => JobTests.Row(table, id)[1]).ToArray();
-            Assert.Equal(new[] { "TenMBps", "Half", "YES", "NO", "NO", "YES", "NO", "YES", "00-80-F4-0A-00-01", "aarms@plant.example" }, values);
+            Assert.Equal(new[] { "TenMBps", "Half", "YES", "NO", "NO", "YES", "NO", "YES", "00-80-F4-0A-00-01", "aarms@plant.example" },
+                Values(table, "DATA_RATE", "DUPLEX_MODE", "EnableWeb", "EnableEmail", "FAULT_OCCURS", "WARNING_OCCURS", "EVENT_OCCURS", "CARD_OCCURS", "MACAddress", "EMAIL_ADDRESS"));
             Assert.Equal(new[] { "NC1 Scan output1", "CMD - 8501 - Command word" }, JobTests.Row(table, "NCA1"));
             Assert.Equal(new[] { "NM2 Scan input2", "RFRD - 3202 - Output velocity" }, JobTests.Row(table, "NMA2"));
         }
@@ -181,9 +180,13 @@ namespace RsxDtm.OB.DeviceServices.Tests
 
             XElement table = JobTests.Print(bench, "EtherNetCustom");
 
-            string[] values = new[] { "devicename", "emailFrom", "EnableIOScan", "IOAO1", "IOAI2", "fdrserveripaddress" }
-                .Select(id => JobTests.Row(table, id)[1]).ToArray();
-            Assert.Equal(new[] { "PU-STATION-07", "rive@plant.example", "NO", "CMD - 8501 - Command word", "  - 0 - ", "1.10.192.168" }, values);
+            Assert.Equal(new[] { "PU-STATION-07", "rive@plant.example", "NO", "CMD - 8501 - Command word", "  - 0 - ", "1.10.192.168" },
+                Values(table, "devicename", "emailFrom", "EnableIOScan", "IOAO1", "IOAI2", "fdrserveripaddress"));
+        }
+
+        private static string[] Values(XElement table, params string[] rowIds)
+        {
+            return rowIds.Select(id => JobTests.Row(table, id)[1]).ToArray();
         }
 
         private static string ElementPathValue(Bench bench, string path)

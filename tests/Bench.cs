@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using ArchitectureLayer.Architecture;
 using Example;
 using ParametersManager.Valorizations;
+using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
 using ProtocolsManager.Architecture;
 using Stubs;
@@ -97,9 +98,14 @@ namespace RsxDtm.OB.DeviceServices.Tests
             return Frame.Services[serviceId].Execute(arguments)[0];
         }
 
+        public IAttribute Attribute(string path)
+        {
+            return ElementPath.GetExistingAttribute(Kernel.DomainId + path, Kernel);
+        }
+
         public void Set(string path, object value)
         {
-            ElementPath.GetExistingAttribute(Kernel.DomainId + path, Kernel).ChangeFrom(this, value);
+            Attribute(path).ChangeFrom(this, value);
         }
 
         public IParameter Param(string id)

@@ -69,7 +69,7 @@ namespace RsxDtm.OB.DeviceServices.Tests
             bench.Set(Bench.Connected, 1);
             Assert.Equal(true, bench.Run("UploadDevice"));
             string ownConnection = Assert.Single(bench.Protocols.OpenConnections);
-            Assert.Equal(ownConnection, ElementPathValue(bench, Bench.ConnectionId));
+            Assert.Equal(ownConnection, bench.Attribute(Bench.ConnectionId).AsString());
         }
 
         [Theory]
@@ -187,11 +187,6 @@ namespace RsxDtm.OB.DeviceServices.Tests
         private static string[] Values(XElement table, params string[] rowIds)
         {
             return rowIds.Select(id => JobTests.Row(table, id)[1]).ToArray();
-        }
-
-        private static string ElementPathValue(Bench bench, string path)
-        {
-            return ParametersManager.Valorizations.ElementPath.GetExistingAttribute(bench.Kernel.DomainId + path, bench.Kernel).AsString();
         }
     }
 }

@@ -817,6 +817,7 @@ namespace RsxDtm.OB.DeviceServices
             // For Output scanning 
             for (int i = 1; i <= 8; i++)
             {
+                mnemo = longLabel = string.Empty;
                 foreach (IParameter parameter in ramConfiguration.GetParameters())
                 {
                     // EtherNet/IP slots NCA1..NCA8 hold a numeric address, which is compared with
@@ -846,6 +847,7 @@ namespace RsxDtm.OB.DeviceServices
             // For Input Scanning 
             for (int i = 1; i <= 8; i++)
             {
+                mnemo = longLabel = string.Empty;
                 foreach (IParameter parameter in ramConfiguration.GetParameters())
                 {
                     address = Convert.ToUInt16(((IAttribute)parameter.GetAttribute("mbAddress")).AsObject());
@@ -888,6 +890,7 @@ namespace RsxDtm.OB.DeviceServices
             // For Output scanning 
             for (int i = 1; i <= 10; i++)
             {
+                address = 0; longLabel = string.Empty;
                 foreach (IParameter parameter in ramConfiguration.GetParameters())
                 {
                     mnemo = ((IAttribute)parameter.GetAttribute("Mnemo")).AsString();
@@ -919,6 +922,7 @@ namespace RsxDtm.OB.DeviceServices
             // For Input Scanning 
             for (int i = 1; i <= 10; i++)
             {
+                address = 0; longLabel = string.Empty;
                 foreach (IParameter parameter in ramConfiguration.GetParameters())
                 {
                     mnemo = ((IAttribute)parameter.GetAttribute("Mnemo")).AsString();

@@ -270,7 +270,7 @@ namespace RsxDtm.OB.DeviceServices
         {
             bool retStatus = false;
             string domainID = this.device.Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
-            string connectionStatusAttribute = "MDL#Environment|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value";
+            string connectionStatusAttribute = "MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value";
             string optionBoardConnectIDAttributePath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#optionBoardConnectedID";
 
 

@@ -24,7 +24,7 @@ namespace RsxDtm.OB.DeviceServices.Tests
         public const string Name = "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel|MDL#Topology|CFG#System_Current|CFG#Drive_Current|CFG#RsxOB1_Current|PRM#RsxOB1_Identification|ATB#RsxOB1_Name";
         public const string Version = "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel|MDL#Topology|CFG#System_Current|CFG#Drive_Current|PRM#Drive_Identification|ATB#Drive_Option Board 1 Info.Version";
         private const string States = "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel|MDL#Environment|";
-        public const string Connected = States + "CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value";
+        public const string Connected = States + "CFG#States|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value";
         public const string ConnectionId = States + "CFG#States|CFG#ApplicativeStates|ATB#optionBoardConnectedID";
         public const string RefreshState = States + "CFG#States|CFG#ApplicativeStates|PRM#RefreshFunctionStatus|ATB#value";
         public const string Drive = "#DEV#Drive#DeviceModule.CD.ParameterModel|MDL#DeviceParameters|CFG#RAM|PRM#";
@@ -39,8 +39,8 @@ namespace RsxDtm.OB.DeviceServices.Tests
       <ATB id='RsxOB1_Applicative Board' type='String'><PPT id='SupportedValues' type='List' value='Controller'/></ATB></PRM></CFG>
   </CFG></CFG></MDL></Brick>
   <Brick id='#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel'><MDL id='Environment'>
-    <CFG id='ApplicativeStates'><PRM id='ConnexionStatus'><ATB id='value' type='UInt32' value='0'/></PRM></CFG>
-    <CFG id='States'><CFG id='ApplicativeStates'><ATB id='optionBoardConnectedID' type='String'/>
+    <CFG id='States'><CFG id='ApplicativeStates'><PRM id='ConnexionStatus'><ATB id='value' type='UInt32' value='0'/></PRM>
+      <ATB id='optionBoardConnectedID' type='String'/>
       <PRM id='RefreshFunctionStatus'><ATB id='value' type='String' value='IDLE'/></PRM></CFG></CFG>
   </MDL></Brick>
   <Brick id='#DEV#Drive#DeviceModule.CD.ParameterModel'><MDL id='DeviceParameters'><CFG id='RAM'>

@@ -167,6 +167,7 @@ namespace RsxDtm.OB.DeviceServices.Tests
                 Values(table, "DATA_RATE", "DUPLEX_MODE", "EnableWeb", "EnableEmail", "FAULT_OCCURS", "WARNING_OCCURS", "EVENT_OCCURS", "CARD_OCCURS", "MACAddress", "EMAIL_ADDRESS"));
             Assert.Equal(new[] { "NC1 Scan output1", "CMD - 8501 - Command word" }, JobTests.Row(table, "NCA1"));
             Assert.Equal(new[] { "NM2 Scan input2", "RFRD - 3202 - Output velocity" }, JobTests.Row(table, "NMA2"));
+            Assert.Equal(" - 0 - ", JobTests.Row(table, "NCA3")[1]);
         }
 
         [Fact]
@@ -177,11 +178,12 @@ namespace RsxDtm.OB.DeviceServices.Tests
             bench.Set(Bench.Board + "Ethernet|PRM#ADDMAILEXP_0|ATB#Value", 0);
             bench.Set(Bench.Board + "Ethernet|PRM#IOSACT|ATB#Value", 0);
             bench.Set(Bench.Board + "Ethernet|PRM#IOAI2|ATB#Value", " ");
+            bench.Set(Bench.Board + "Ethernet|PRM#IOAO3|ATB#Value", "XYZ");
 
             XElement table = JobTests.Print(bench, "EtherNetCustom");
 
-            Assert.Equal(new[] { "PU-STATION-07", "rive@plant.example", "NO", "CMD - 8501 - Command word", "  - 0 - ", "1.10.192.168" },
-                Values(table, "devicename", "emailFrom", "EnableIOScan", "IOAO1", "IOAI2", "fdrserveripaddress"));
+            Assert.Equal(new[] { "PU-STATION-07", "rive@plant.example", "NO", "CMD - 8501 - Command word", "XYZ - 0 - ", "  - 0 - ", "1.10.192.168" },
+                Values(table, "devicename", "emailFrom", "EnableIOScan", "IOAO1", "IOAO3", "IOAI2", "fdrserveripaddress"));
         }
 
         private static string[] Values(XElement table, params string[] rowIds)

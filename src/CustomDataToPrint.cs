@@ -344,6 +344,7 @@ namespace RsxDtm.OB.DeviceServices
                     WriteParameter(xmlWriter, "MACAddress", Resource.MACAddress,
                         String.Format("{0}-{1}-{2}-{3}-{4}-{5}", Hex1, Hex2, Hex3, Hex4, Hex5, Hex6));
                     WriteGroupTableEnd(xmlWriter);
+                    WriteGroupTableEnd(xmlWriter);
 
                     WriteIOScanningForEIP(xmlWriter);
                     WriteWebEmailInformationForEIP(xmlWriter);

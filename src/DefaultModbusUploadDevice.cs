@@ -68,32 +68,38 @@ namespace RsxDtm.OB.DeviceServices
                 oParametersManager.DisableConsistency();
             }
 
-            // Gets or sets the value indicating if the FDT progress indicator user will be used
-            myConnect.UseFdtProgressIndicator = UseFdtProgressIndicator;
-
-            bool res = myConnect.LaunchTransfer(UPLOAD_GROUP_ID, true);
-
-            // On failure the danger screen appears only when the link was lost and a refresh was
-            // not in progress, so an interrupted refresh shows no dialog.
-            if (!res)
+            bool res = false;
+            try
             {
-                ParametersManager.Valorizations.Attributes.IAttribute refreshState
-                = ParametersManager.Valorizations.ElementPath.GetExistingAttribute(string.Format(_RefreshStatePath, kernel.DomainId), kernel);
+                // Gets or sets the value indicating if the FDT progress indicator user will be used
+                myConnect.UseFdtProgressIndicator = UseFdtProgressIndicator;
 
-                if (myConnect.IsConnectionLost() && !refreshState.AsString().Equals("EXECUTE_INPROGRESS"))
+                res = myConnect.LaunchTransfer(UPLOAD_GROUP_ID, true);
+
+                // On failure the danger screen appears only when the link was lost and a refresh was
+                // not in progress, so an interrupted refresh shows no dialog.
+                if (!res)
                 {
-                    DD.FM.Architecture.FunctionsManagerBrick fmBrick = kernel.ElementsProvider.GetElement<DD.FM.Architecture.FunctionsManagerBrick>(
-                    string.Format(FUNCTION_MANAGER_BRICK_PATH, kernel.DomainId));
-                    fmBrick.DisplayComplexDialogBoxNoBorder(_TransferInterruptionDangerScreenGuiId);
+                    ParametersManager.Valorizations.Attributes.IAttribute refreshState
+                    = ParametersManager.Valorizations.ElementPath.GetExistingAttribute(string.Format(_RefreshStatePath, kernel.DomainId), kernel);
+
+                    if (myConnect.IsConnectionLost() && !refreshState.AsString().Equals("EXECUTE_INPROGRESS"))
+                    {
+                        DD.FM.Architecture.FunctionsManagerBrick fmBrick = kernel.ElementsProvider.GetElement<DD.FM.Architecture.FunctionsManagerBrick>(
+                        string.Format(FUNCTION_MANAGER_BRICK_PATH, kernel.DomainId));
+                        fmBrick.DisplayComplexDialogBoxNoBorder(_TransferInterruptionDangerScreenGuiId);
+                    }
                 }
             }
-
-            // The restore order mirrors the suspend order, and it is skipped if LaunchTransfer
-            // throws, because there is no finally block.
-            if (oParametersManager != null)
+            finally
             {
-                oParametersManager.EnableConsistency();
-                oParametersManager.InhibateUpdate = false;
+                // The restore order mirrors the suspend order, and the finally block runs it even if
+                // LaunchTransfer throws.
+                if (oParametersManager != null)
+                {
+                    oParametersManager.EnableConsistency();
+                    oParametersManager.InhibateUpdate = false;
+                }
             }
 
             // An undefined number of object[]

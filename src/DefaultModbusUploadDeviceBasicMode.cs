@@ -74,32 +74,38 @@ namespace RsxDtm.OB.DeviceServices
                     oParametersManager.DisableConsistency();
                 }
 
-                // Gets or sets the value indicating if the FDT progress indicator user will be used
-                myConnect.UseFdtProgressIndicator = UseFdtProgressIndicator;
-
-                bool res = myConnect.LaunchTransfer(UPLOAD_GROUP_ID, true);
-
-                // The interruption screen appears only if the link was lost and no refresh was in
-                // progress at that moment.
-                if (!res)
+                bool res = false;
+                try
                 {
-                    IAttribute refreshState
-                    = ParametersManager.Valorizations.ElementPath.GetExistingAttribute(string.Format(_RefreshStatePath, kernel.DomainId), kernel);
+                    // Gets or sets the value indicating if the FDT progress indicator user will be used
+                    myConnect.UseFdtProgressIndicator = UseFdtProgressIndicator;
 
-                    if (myConnect.IsConnectionLost() && !refreshState.AsString().Equals("EXECUTE_INPROGRESS"))
+                    res = myConnect.LaunchTransfer(UPLOAD_GROUP_ID, true);
+
+                    // The interruption screen appears only if the link was lost and no refresh was in
+                    // progress at that moment.
+                    if (!res)
                     {
-                        DD.FM.Architecture.FunctionsManagerBrick fmBrick = kernel.ElementsProvider.GetElement<DD.FM.Architecture.FunctionsManagerBrick>(
-                        string.Format(FUNCTION_MANAGER_BRICK_PATH, kernel.DomainId));
-                        fmBrick.DisplayComplexDialogBoxNoBorder(_TransferInterruptionDangerScreenGuiId);
+                        IAttribute refreshState
+                        = ParametersManager.Valorizations.ElementPath.GetExistingAttribute(string.Format(_RefreshStatePath, kernel.DomainId), kernel);
+
+                        if (myConnect.IsConnectionLost() && !refreshState.AsString().Equals("EXECUTE_INPROGRESS"))
+                        {
+                            DD.FM.Architecture.FunctionsManagerBrick fmBrick = kernel.ElementsProvider.GetElement<DD.FM.Architecture.FunctionsManagerBrick>(
+                            string.Format(FUNCTION_MANAGER_BRICK_PATH, kernel.DomainId));
+                            fmBrick.DisplayComplexDialogBoxNoBorder(_TransferInterruptionDangerScreenGuiId);
+                        }
                     }
                 }
-
-                // Consistency is re-enabled before updates are uninhibited. If LaunchTransfer
-                // throws, this block does not run.
-                if (oParametersManager != null)
+                finally
                 {
-                    oParametersManager.EnableConsistency();
-                    oParametersManager.InhibateUpdate = false;
+                    // Consistency is re-enabled before updates are uninhibited. If LaunchTransfer
+                    // throws, the finally block still runs this.
+                    if (oParametersManager != null)
+                    {
+                        oParametersManager.EnableConsistency();
+                        oParametersManager.InhibateUpdate = false;
+                    }
                 }
 
                 // An undefined number of object[]

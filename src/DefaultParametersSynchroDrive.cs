@@ -44,19 +44,26 @@ namespace RsxDtm.OB.DeviceServices
             if (myConnect.ConnectionId != null)
             {
                 res = true;
-                IParametersManagerPort parameterManager = Owner.ParametersManager;
-                IList<IModel> models = parameterManager.GetModels();
-                foreach (IModel model in models)
+                try
                 {
-                    IGroup rootGroup = model.GetGroup(TO_SYNCHRONIZE_GROUP);
-                    if (rootGroup != null)
+                    IParametersManagerPort parameterManager = Owner.ParametersManager;
+                    IList<IModel> models = parameterManager.GetModels();
+                    foreach (IModel model in models)
                     {
-                        // The && short-circuits, so once one model fails, the remaining models are
-                        // not synchronized.
-                        res = res && myConnect.LaunchSynchro(rootGroup);
+                        IGroup rootGroup = model.GetGroup(TO_SYNCHRONIZE_GROUP);
+                        if (rootGroup != null)
+                        {
+                            // The && short-circuits, so once one model fails, the remaining models are
+                            // not synchronized.
+                            res = res && myConnect.LaunchSynchro(rootGroup);
+                        }
                     }
                 }
-                myConnect.Disconnect();
+                finally
+                {
+                    // The connection is closed even if a model's synchronization throws.
+                    myConnect.Disconnect();
+                }
             }
 
             return new object[] { res };

@@ -368,30 +368,35 @@ namespace RsxDtm.OB.DeviceServices
 				
 				success = true;
 		
-				foreach (IModel model in models)
+				try
 				{
-					IGroup group = model.GetGroup(groupId);
-					if (group != null)
+					foreach (IModel model in models)
 					{
-						// The first failure stops transfers for the remaining models, because of
-						// short-circuit evaluation. Success stays true if no model contains the
-						// group.
-						success = success && LaunchTransfer(group, upload);
+						IGroup group = model.GetGroup(groupId);
+						if (group != null)
+						{
+							// The first failure stops transfers for the remaining models, because of
+							// short-circuit evaluation. Success stays true if no model contains the
+							// group.
+							success = success && LaunchTransfer(group, upload);
+						}
 					}
 				}
-
-                // A shared connection stays open, and its id is stored back in the attribute. A
-                // connection this call opened itself is closed again.
-                if (connectionStatus)
-                {
-                    openConnectionId = this.connectionId;
-                    if ((optionBoardConnectIDAttribute != null) && (!optionBoardConnectIDAttribute.AsString().Equals(openConnectionId)))
+				finally
+				{
+                    // A shared connection stays open, and its id is stored back in the attribute. A
+                    // connection this call opened itself is closed again, even if a transfer throws.
+                    if (connectionStatus)
                     {
-                        optionBoardConnectIDAttribute.ChangeFrom(this, openConnectionId);
+                        openConnectionId = this.connectionId;
+                        if ((optionBoardConnectIDAttribute != null) && (!optionBoardConnectIDAttribute.AsString().Equals(openConnectionId)))
+                        {
+                            optionBoardConnectIDAttribute.ChangeFrom(this, openConnectionId);
+                        }
                     }
-                }
-                else
-                    this.Disconnect(openConnectionId);
+                    else
+                        this.Disconnect(openConnectionId);
+				}
 			}
 
 			return success;

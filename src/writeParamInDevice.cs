@@ -61,8 +61,14 @@ namespace RsxDtm.OB.DeviceServices
                 // downloaded and there is nothing to disconnect.
                 if (myConnect.ConnectionId != null)
                 {
-                    res = myConnect.DownloadOneParameter((IParameter)param);
-                    myConnect.Disconnect();
+                    try
+                    {
+                        res = myConnect.DownloadOneParameter((IParameter)param);
+                    }
+                    finally
+                    {
+                        myConnect.Disconnect();
+                    }
                 }
             }
                           

@@ -69,6 +69,14 @@ namespace RsxDtm.OB.DeviceServices.Tests
         }
 
         /// <summary>
+        /// The bench whose parameter A stands at a Modbus address outside 0..65535.
+        /// </summary>
+        public static Bench WithAnAddressOutOfRange()
+        {
+            return new Bench(XDocument.Parse(Xml.Replace("type='UInt16' value='100'", "type='UInt32' value='70000'")));
+        }
+
+        /// <summary>
         /// The example's sample device file.
         /// </summary>
         public static Bench Sample()

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -42,6 +43,13 @@ namespace RsxDtm.OB.DeviceServices.Tests
             Assert.False(bench.Frame.BoardParameters.InhibateUpdate);
             Assert.True(bench.Frame.BoardParameters.ConsistencyEnabled);
             Assert.Empty(bench.Protocols.OpenConnections);
+
+            // A transfer that throws still restores the parameters manager and closes the link.
+            bench = Bench.WithAnAddressOutOfRange();
+            Assert.ThrowsAny<Exception>(() => bench.Run(serviceId));
+            Assert.False(bench.Frame.BoardParameters.InhibateUpdate);
+            Assert.True(bench.Frame.BoardParameters.ConsistencyEnabled);
+            Assert.Empty(bench.Protocols.OpenConnections);
         }
 
         [Theory]
@@ -67,6 +75,10 @@ namespace RsxDtm.OB.DeviceServices.Tests
 
             Assert.Equal(new object[] { (ushort)11, (ushort)0xBEEF, (ushort)13, (ushort)4 }, bench.Values("A", "B", "C", "D"));
             Assert.Empty(bench.Protocols.OpenConnections);
+
+            bench = Bench.WithAnAddressOutOfRange();
+            Assert.ThrowsAny<Exception>(() => bench.Run("ParametersSynchro"));
+            Assert.Empty(bench.Protocols.OpenConnections);
         }
 
         [Fact]
@@ -79,19 +91,24 @@ namespace RsxDtm.OB.DeviceServices.Tests
 
             Assert.Equal(0x1234, bench.Registers[100]);
             Assert.Equal(0xBEEF, bench.Registers[101]);
+
+            bench = Bench.WithAnAddressOutOfRange();
+            Assert.ThrowsAny<Exception>(() => bench.Run("WriteSynchronizedParameter", bench.Param("A")));
+            Assert.Empty(bench.Protocols.OpenConnections);
         }
 
         [Theory]
-        [InlineData("EtherNetCustom", 38, "devicename", "Device name", "PUMP-STATION-07")]
-        [InlineData("EtherNetIPCustom", 40, "ipaddress", "IP Configuration", "192.168.2.20")]
-        [InlineData("EtherNetRSTPCustom", 22, "FDR_SERVER_IP", "FDR SERVER IP", "192.168.3.10")]
-        [InlineData("ProfinetCustom", 16, "gatewayaddress", "Gateway address", "192.168.1.1")]
-        public void CustomDataToPrintBuildsTheTableOfEachDataSource(string dataSourceId, int rows, string rowId, string label, string value)
+        [InlineData("EtherNetCustom", 38, 4, "devicename", "Device name", "PUMP-STATION-07")]
+        [InlineData("EtherNetIPCustom", 40, 3, "ipaddress", "IP Configuration", "192.168.2.20")]
+        [InlineData("EtherNetRSTPCustom", 22, 2, "FDR_SERVER_IP", "FDR SERVER IP", "192.168.3.10")]
+        [InlineData("ProfinetCustom", 16, 2, "gatewayaddress", "Gateway address", "192.168.1.1")]
+        public void CustomDataToPrintBuildsTheTableOfEachDataSource(string dataSourceId, int rows, int groups, string rowId, string label, string value)
         {
             XElement table = Print(Bench.Sample(), dataSourceId);
 
             Assert.Equal("Maintenance", (string)table.Attribute("id"));
             Assert.Equal(rows, table.Descendants("Parameter").Count());
+            Assert.Equal(groups, table.Elements("NestedTable").Count());
             Assert.Equal(new[] { label, value }, Row(table, rowId));
         }
 

@@ -110,7 +110,7 @@ namespace RsxDtm.OB.DeviceServices
         #region Constructor
 
         public CustomDataToPrint(DD.SysDev.Architecture.IDeviceBrick serviceOwner)
-            : base(serviceId, (IServiceOwner)serviceOwner)
+            : base(serviceId, serviceOwner)
         {
             this.serviceOwner = serviceOwner;
 
@@ -213,32 +213,32 @@ namespace RsxDtm.OB.DeviceServices
                     string devicename = ReadDeviceName();
                     WriteParameter(xmlWriter, "devicename", Resource.Devicename,
                         devicename);
-                    string ip_one = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP1").GetAttribute("Value")).AsString();
-                    string ip_two = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP2").GetAttribute("Value")).AsString();
-                    string ip_three = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP3").GetAttribute("Value")).AsString();
-                    string ip_four = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP4").GetAttribute("Value")).AsString();
+                    string ip_one = ethernetConfiguration.GetParameter(@"EIP1").GetAttribute("Value").AsString();
+                    string ip_two = ethernetConfiguration.GetParameter(@"EIP2").GetAttribute("Value").AsString();
+                    string ip_three = ethernetConfiguration.GetParameter(@"EIP3").GetAttribute("Value").AsString();
+                    string ip_four = ethernetConfiguration.GetParameter(@"EIP4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "ipaddress", Resource.IPConfig,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_one = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP_M1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP_M2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP_M3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP_M4").GetAttribute("Value")).AsString();
+                    ip_one = ethernetConfiguration.GetParameter(@"EIP_M1").GetAttribute("Value").AsString();
+                    ip_two = ethernetConfiguration.GetParameter(@"EIP_M2").GetAttribute("Value").AsString();
+                    ip_three = ethernetConfiguration.GetParameter(@"EIP_M3").GetAttribute("Value").AsString();
+                    ip_four = ethernetConfiguration.GetParameter(@"EIP_M4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "subnetmask", Resource.Subnetmask,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_one = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP_G1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP_G2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP_G3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ethernetConfiguration.GetParameter(@"EIP_G4").GetAttribute("Value")).AsString();
+                    ip_one = ethernetConfiguration.GetParameter(@"EIP_G1").GetAttribute("Value").AsString();
+                    ip_two = ethernetConfiguration.GetParameter(@"EIP_G2").GetAttribute("Value").AsString();
+                    ip_three = ethernetConfiguration.GetParameter(@"EIP_G3").GetAttribute("Value").AsString();
+                    ip_four = ethernetConfiguration.GetParameter(@"EIP_G4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "gatewayaddress", Resource.Gatewayaddress,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_one = ((IAttribute)ethernetConfiguration.GetParameter(@"MIP1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ethernetConfiguration.GetParameter(@"MIP2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ethernetConfiguration.GetParameter(@"MIP3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ethernetConfiguration.GetParameter(@"MIP4").GetAttribute("Value")).AsString();
+                    ip_one = ethernetConfiguration.GetParameter(@"MIP1").GetAttribute("Value").AsString();
+                    ip_two = ethernetConfiguration.GetParameter(@"MIP2").GetAttribute("Value").AsString();
+                    ip_three = ethernetConfiguration.GetParameter(@"MIP3").GetAttribute("Value").AsString();
+                    ip_four = ethernetConfiguration.GetParameter(@"MIP4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "masterIPAddress", Resource.IPMaster,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));                    
                     // The timeout setting is printed as its raw stored value.
-                    string EnableCommadTimeout = ((IAttribute)ethernetConfiguration.GetParameter(@"MBU_TOUT").GetAttribute("Value")).AsString();
+                    string EnableCommadTimeout = ethernetConfiguration.GetParameter(@"MBU_TOUT").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "EnableCommandTimeout", Resource.EnableCommandTimeout,
                         EnableCommadTimeout);
                     WriteGroupTableEnd(xmlWriter);
@@ -277,7 +277,7 @@ namespace RsxDtm.OB.DeviceServices
                 {
                     #region Ethernet_Setting_Parameters
                     WriteGroupTable(xmlWriter, Resource.EthernetIPSettings, 0);
-                    int speed_duplex = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"RDS").GetAttribute("Value")).AsString());
+                    int speed_duplex = Convert.ToInt32(ethernetIPConfiguration.GetParameter(@"RDS").GetAttribute("Value").AsString());
                     // RDS holds the data rate and duplex in one code that starts at 1. After
                     // subtracting 1, bit 0 is the duplex and the higher bits are the rate. RDS 3
                     // gives 2, which is rate 1 (HundredMBPs) and duplex 0 (Full). RDS 2 gives 1,
@@ -287,32 +287,32 @@ namespace RsxDtm.OB.DeviceServices
                     // This uses the same offset of 1 as the rate above. Only the lowest bit of
                     // (RDS - 1) is kept, so the result is always Full or Half.
                     WriteParameter(xmlWriter, "DUPLEX_MODE", Resource.DUPLEX_MODE, ((DuplexMode)((speed_duplex - 1) & 1)).ToString());
-                    string ip_mode = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPM").GetAttribute("Value")).AsString();
+                    string ip_mode = ethernetIPConfiguration.GetParameter(@"IPM").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "IP_MODE", Resource.IP_MODE, ip_mode);
 
                     // The IP configuration group is opened inside the EtherNet/IP settings group.
                     WriteGroupTable(xmlWriter, Resource.IPConfig, 1);
-                    string ip_one = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPC1").GetAttribute("Value")).AsString();
-                    string ip_two = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPC2").GetAttribute("Value")).AsString();
-                    string ip_three = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPC3").GetAttribute("Value")).AsString();
-                    string ip_four = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPC4").GetAttribute("Value")).AsString();
+                    string ip_one = ethernetIPConfiguration.GetParameter(@"IPC1").GetAttribute("Value").AsString();
+                    string ip_two = ethernetIPConfiguration.GetParameter(@"IPC2").GetAttribute("Value").AsString();
+                    string ip_three = ethernetIPConfiguration.GetParameter(@"IPC3").GetAttribute("Value").AsString();
+                    string ip_four = ethernetIPConfiguration.GetParameter(@"IPC4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "ipaddress", Resource.IPConfig,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_one = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPM1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPM2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPM3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPM4").GetAttribute("Value")).AsString();
+                    ip_one = ethernetIPConfiguration.GetParameter(@"IPM1").GetAttribute("Value").AsString();
+                    ip_two = ethernetIPConfiguration.GetParameter(@"IPM2").GetAttribute("Value").AsString();
+                    ip_three = ethernetIPConfiguration.GetParameter(@"IPM3").GetAttribute("Value").AsString();
+                    ip_four = ethernetIPConfiguration.GetParameter(@"IPM4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "subnetmask", Resource.Subnetmask,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_one = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPG1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPG2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPG3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ethernetIPConfiguration.GetParameter(@"IPG4").GetAttribute("Value")).AsString();
+                    ip_one = ethernetIPConfiguration.GetParameter(@"IPG1").GetAttribute("Value").AsString();
+                    ip_two = ethernetIPConfiguration.GetParameter(@"IPG2").GetAttribute("Value").AsString();
+                    ip_three = ethernetIPConfiguration.GetParameter(@"IPG3").GetAttribute("Value").AsString();
+                    ip_four = ethernetIPConfiguration.GetParameter(@"IPG4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "gatewayaddress", Resource.Gatewayaddress,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
 
                     //Enable Web/email is included in EIP.
-                    ip_mode = ((IAttribute)ethernetIPConfiguration.GetParameter(@"EWE").GetAttribute("Value")).AsString();
+                    ip_mode = ethernetIPConfiguration.GetParameter(@"EWE").GetAttribute("Value").AsString();
                     // This prints the raw EWE value as stored. The web and e-mail group later
                     // decodes the same parameter bit by bit.
                     WriteParameter(xmlWriter, "SERVICES_EWE", Resource.SERVICES_EWE, ip_mode);
@@ -323,22 +323,22 @@ namespace RsxDtm.OB.DeviceServices
 
                     // Each byte prints as two hex digits, so bytes 0, 128 and 10 print as
                     // "00-80-0A". Convert.ToInt32 throws FormatException on a non-numeric value.
-                    int mac_address_one = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC1").GetAttribute("Value")).AsString());
+                    int mac_address_one = Convert.ToInt32(ethernetIPConfiguration.GetParameter(@"MAC1").GetAttribute("Value").AsString());
                     String Hex1 = mac_address_one.ToString("X2");
 
-                    int mac_address_two = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC2").GetAttribute("Value")).AsString());
+                    int mac_address_two = Convert.ToInt32(ethernetIPConfiguration.GetParameter(@"MAC2").GetAttribute("Value").AsString());
                     String Hex2 = mac_address_two.ToString("X2");
 
-                    int mac_address_three = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC3").GetAttribute("Value")).AsString());
+                    int mac_address_three = Convert.ToInt32(ethernetIPConfiguration.GetParameter(@"MAC3").GetAttribute("Value").AsString());
                     String Hex3 = mac_address_three.ToString("X2");
 
-                    int mac_address_four = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC4").GetAttribute("Value")).AsString());
+                    int mac_address_four = Convert.ToInt32(ethernetIPConfiguration.GetParameter(@"MAC4").GetAttribute("Value").AsString());
                     String Hex4 = mac_address_four.ToString("X2");
 
-                    int mac_address_five = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC5").GetAttribute("Value")).AsString());
+                    int mac_address_five = Convert.ToInt32(ethernetIPConfiguration.GetParameter(@"MAC5").GetAttribute("Value").AsString());
                     String Hex5 = mac_address_five.ToString("X2");
 
-                    int mac_address_six = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter(@"MAC6").GetAttribute("Value")).AsString());
+                    int mac_address_six = Convert.ToInt32(ethernetIPConfiguration.GetParameter(@"MAC6").GetAttribute("Value").AsString());
                     String Hex6 = mac_address_six.ToString("X2");
 
                     WriteParameter(xmlWriter, "MACAddress", Resource.MACAddress,
@@ -375,55 +375,55 @@ namespace RsxDtm.OB.DeviceServices
                     string devicename = ReadDeviceName();
                     WriteParameter(xmlWriter, "devicename", Resource.Devicename,
                         devicename);
-                    string speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"RDS").GetAttribute("Value")).AsString();
+                    string speed_duplex = ethernetRSTPConfiguration.GetParameter(@"RDS").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "RDS", Resource.RDS,
                         speed_duplex);
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"RDSR").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"RDSR").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "RDSR", Resource.RDSR,
                         speed_duplex);
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"ETHM").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"ETHM").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "ETHM", Resource.ETHM,
                         speed_duplex);
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"IPM").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"IPM").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "IP_MODE", Resource.IP_MODE,
                         speed_duplex);
-                    string ip_one = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP1").GetAttribute("Value")).AsString();
-                    string ip_two = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP2").GetAttribute("Value")).AsString();
-                    string ip_three = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP3").GetAttribute("Value")).AsString();
-                    string ip_four = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP4").GetAttribute("Value")).AsString();
+                    string ip_one = ethernetRSTPConfiguration.GetParameter(@"EIP1").GetAttribute("Value").AsString();
+                    string ip_two = ethernetRSTPConfiguration.GetParameter(@"EIP2").GetAttribute("Value").AsString();
+                    string ip_three = ethernetRSTPConfiguration.GetParameter(@"EIP3").GetAttribute("Value").AsString();
+                    string ip_four = ethernetRSTPConfiguration.GetParameter(@"EIP4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "ipaddress", Resource.IPConfig,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_one = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP_M1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP_M2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP_M3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP_M4").GetAttribute("Value")).AsString();
+                    ip_one = ethernetRSTPConfiguration.GetParameter(@"EIP_M1").GetAttribute("Value").AsString();
+                    ip_two = ethernetRSTPConfiguration.GetParameter(@"EIP_M2").GetAttribute("Value").AsString();
+                    ip_three = ethernetRSTPConfiguration.GetParameter(@"EIP_M3").GetAttribute("Value").AsString();
+                    ip_four = ethernetRSTPConfiguration.GetParameter(@"EIP_M4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "subnetmask", Resource.Subnetmask,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_one = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP_G1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP_G2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP_G3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EIP_G4").GetAttribute("Value")).AsString();
+                    ip_one = ethernetRSTPConfiguration.GetParameter(@"EIP_G1").GetAttribute("Value").AsString();
+                    ip_two = ethernetRSTPConfiguration.GetParameter(@"EIP_G2").GetAttribute("Value").AsString();
+                    ip_three = ethernetRSTPConfiguration.GetParameter(@"EIP_G3").GetAttribute("Value").AsString();
+                    ip_four = ethernetRSTPConfiguration.GetParameter(@"EIP_G4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "gatewayaddress", Resource.Gatewayaddress,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR_ACTION").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_ACTION").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDR_ACTION", Resource.FDRAction,
                         speed_duplex);
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR_ASTIM").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_ASTIM").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDRT", Resource.FDRT,
                         speed_duplex);
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"EWE").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"EWE").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "SERVICES_EWE", Resource.SERVICES_EWE,
                         speed_duplex);
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDRVAL").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDRVAL").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDR_VALIDATION", Resource.FDR_VALIDATION,
                         speed_duplex);
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR_AUTOS").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_AUTOS").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDR_AUTOSAVE", Resource.FDRAutoSaving,
                         speed_duplex);
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR_FDFT").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_FDFT").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDR_FILEERROR", Resource.FDR_FILEERROR,
                         speed_duplex);
-                    speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDRLCL").GetAttribute("Value")).AsString();
+                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDRLCL").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "ETHERNET_LOCAL_CONFIG", Resource.FDRLCL,
                         speed_duplex);
                     WriteGroupTableEnd(xmlWriter);                    
@@ -434,14 +434,14 @@ namespace RsxDtm.OB.DeviceServices
                     IParameter param = ethernetRSTPConfiguration.GetParameter("ARD");
                     if (param != null)
                     {
-                        speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"ARD").GetAttribute("Value")).AsString();
+                        speed_duplex = ethernetRSTPConfiguration.GetParameter(@"ARD").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "ARD", Resource.ARD,
                             speed_duplex);
                     }
                     param = ethernetRSTPConfiguration.GetParameter("ARDR");
                     if (param != null)
                     {
-                        speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"ARDR").GetAttribute("Value")).AsString();
+                        speed_duplex = ethernetRSTPConfiguration.GetParameter(@"ARDR").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "ARDR", Resource.ARDR,
                             speed_duplex);
                     }
@@ -450,37 +450,37 @@ namespace RsxDtm.OB.DeviceServices
                     {
                         // Existence is checked in the RSTP configuration, but the value is read
                         // from the RAM configuration. Both must define CIO3 for the row to print.
-                        speed_duplex = ((IAttribute)ramConfiguration.GetParameter(@"CIO3").GetAttribute("Value")).AsString();
+                        speed_duplex = ramConfiguration.GetParameter(@"CIO3").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "CIO3", Resource.CIO3,
                             speed_duplex);
                     }
                     param = ethernetRSTPConfiguration.GetParameter("FDR_STATE");
                     if (param != null)
                     {
-                        speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR_STATE").GetAttribute("Value")).AsString();
+                        speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_STATE").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "FDR_STATE", Resource.FDR_STATE,
                             speed_duplex);
                     }
                     param = ethernetRSTPConfiguration.GetParameter("FDR_ERROR");
                     if (param != null)
                     {
-                        speed_duplex = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR_ERROR").GetAttribute("Value")).AsString();
+                        speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_ERROR").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "FDR_ERROR", Resource.FDR_ERROR,
                             speed_duplex);
                     }
                     // AsHexString output is upper-cased and the six parts are joined with '-'.
-                    string mac_address_one = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"MAC1").GetAttribute("Value")).AsHexString().ToUpperInvariant();
-                    string mac_address_two = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"MAC2").GetAttribute("Value")).AsHexString().ToUpperInvariant();
-                    string mac_address_three = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"MAC3").GetAttribute("Value")).AsHexString().ToUpperInvariant();
-                    string mac_address_four = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"MAC4").GetAttribute("Value")).AsHexString().ToUpperInvariant();
-                    string mac_address_five = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"MAC5").GetAttribute("Value")).AsHexString().ToUpperInvariant();
-                    string mac_address_six = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"MAC6").GetAttribute("Value")).AsHexString().ToUpperInvariant();
+                    string mac_address_one = ethernetRSTPConfiguration.GetParameter(@"MAC1").GetAttribute("Value").AsHexString().ToUpperInvariant();
+                    string mac_address_two = ethernetRSTPConfiguration.GetParameter(@"MAC2").GetAttribute("Value").AsHexString().ToUpperInvariant();
+                    string mac_address_three = ethernetRSTPConfiguration.GetParameter(@"MAC3").GetAttribute("Value").AsHexString().ToUpperInvariant();
+                    string mac_address_four = ethernetRSTPConfiguration.GetParameter(@"MAC4").GetAttribute("Value").AsHexString().ToUpperInvariant();
+                    string mac_address_five = ethernetRSTPConfiguration.GetParameter(@"MAC5").GetAttribute("Value").AsHexString().ToUpperInvariant();
+                    string mac_address_six = ethernetRSTPConfiguration.GetParameter(@"MAC6").GetAttribute("Value").AsHexString().ToUpperInvariant();
                     WriteParameter(xmlWriter, "MACAddress", Resource.MACAddress,
                         String.Format("{0}-{1}-{2}-{3}-{4}-{5}", mac_address_one, mac_address_two, mac_address_three, mac_address_four, mac_address_five, mac_address_six));
-                    ip_one = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ethernetRSTPConfiguration.GetParameter(@"FDR4").GetAttribute("Value")).AsString();
+                    ip_one = ethernetRSTPConfiguration.GetParameter(@"FDR1").GetAttribute("Value").AsString();
+                    ip_two = ethernetRSTPConfiguration.GetParameter(@"FDR2").GetAttribute("Value").AsString();
+                    ip_three = ethernetRSTPConfiguration.GetParameter(@"FDR3").GetAttribute("Value").AsString();
+                    ip_four = ethernetRSTPConfiguration.GetParameter(@"FDR4").GetAttribute("Value").AsString();
                     // Here the octets appear in stored order FDR1..FDR4.
                     WriteParameter(xmlWriter, "FDR_SERVER_IP", Resource.FDR_SERVER_IP,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
@@ -513,54 +513,54 @@ namespace RsxDtm.OB.DeviceServices
                         devicename);
                     // Profinet values come from the drive's RAM configuration, not the
                     // option-board model, which is why this method tests DeviceModel.
-                    string ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"IPM").GetAttribute("Value")).AsString();
+                    string ip_mode = ramConfiguration.GetParameter(@"IPM").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "IP_MODE", Resource.IP_MODE, ip_mode);
-                    string ip_one = ((IAttribute)ramConfiguration.GetParameter(@"IPC1").GetAttribute("Value")).AsString();
-                    string ip_two = ((IAttribute)ramConfiguration.GetParameter(@"IPC2").GetAttribute("Value")).AsString();
-                    string ip_three = ((IAttribute)ramConfiguration.GetParameter(@"IPC3").GetAttribute("Value")).AsString();
-                    string ip_four = ((IAttribute)ramConfiguration.GetParameter(@"IPC4").GetAttribute("Value")).AsString();
+                    string ip_one = ramConfiguration.GetParameter(@"IPC1").GetAttribute("Value").AsString();
+                    string ip_two = ramConfiguration.GetParameter(@"IPC2").GetAttribute("Value").AsString();
+                    string ip_three = ramConfiguration.GetParameter(@"IPC3").GetAttribute("Value").AsString();
+                    string ip_four = ramConfiguration.GetParameter(@"IPC4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "ipaddress", Resource.IPConfig,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_one = ((IAttribute)ramConfiguration.GetParameter(@"IPM1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ramConfiguration.GetParameter(@"IPM2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ramConfiguration.GetParameter(@"IPM3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ramConfiguration.GetParameter(@"IPM4").GetAttribute("Value")).AsString();
+                    ip_one = ramConfiguration.GetParameter(@"IPM1").GetAttribute("Value").AsString();
+                    ip_two = ramConfiguration.GetParameter(@"IPM2").GetAttribute("Value").AsString();
+                    ip_three = ramConfiguration.GetParameter(@"IPM3").GetAttribute("Value").AsString();
+                    ip_four = ramConfiguration.GetParameter(@"IPM4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "subnetmask", Resource.Subnetmask,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_one = ((IAttribute)ramConfiguration.GetParameter(@"IPG1").GetAttribute("Value")).AsString();
-                    ip_two = ((IAttribute)ramConfiguration.GetParameter(@"IPG2").GetAttribute("Value")).AsString();
-                    ip_three = ((IAttribute)ramConfiguration.GetParameter(@"IPG3").GetAttribute("Value")).AsString();
-                    ip_four = ((IAttribute)ramConfiguration.GetParameter(@"IPG4").GetAttribute("Value")).AsString();
+                    ip_one = ramConfiguration.GetParameter(@"IPG1").GetAttribute("Value").AsString();
+                    ip_two = ramConfiguration.GetParameter(@"IPG2").GetAttribute("Value").AsString();
+                    ip_three = ramConfiguration.GetParameter(@"IPG3").GetAttribute("Value").AsString();
+                    ip_four = ramConfiguration.GetParameter(@"IPG4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "gatewayaddress", Resource.Gatewayaddress,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"IPAT").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"IPAT").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "IPAR_TIMER_SETTING", Resource.IPAR_TIMER_SETTING, ip_mode);
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"EWE").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"EWE").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "SERVICES_EWE", Resource.SERVICES_EWE, ip_mode);
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"IPAV").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"IPAV").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "IPAR_SERVICE", Resource.IPAR_SERVICE, ip_mode);
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"IPAS").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"IPAS").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "AUTOSAVE_SERVICE", Resource.AUTOSAVE_SERVICE, ip_mode);
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"ICFG").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"ICFG").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "SERVER_CONFIG", Resource.SERVER_CONFIG, ip_mode);
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"IPAF").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"IPAF").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FAULT_MGMNT", Resource.FAULT_MGMNT, ip_mode);
                     WriteGroupTableEnd(xmlWriter);
 
                     WriteGroupTable(xmlWriter, Resource.ProfinetMonitoringParameters, 0);
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"IPAE").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"IPAE").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "IPAR_STATUS", Resource.IPAR_STATUS, ip_mode);
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"IPAD").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"IPAD").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "IPAR_ERROR", Resource.IPAR_ERROR, ip_mode);
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"PRFL").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"PRFL").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "IPAR_PROFILE", Resource.IPAR_PROFILE, ip_mode);
-                    ip_mode = ((IAttribute)ramConfiguration.GetParameter(@"ERR").GetAttribute("Value")).AsString();
+                    ip_mode = ramConfiguration.GetParameter(@"ERR").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "ETHERNET_ERROR", Resource.ETHERNET_ERROR, ip_mode);
                     // Only three parts are printed, joined with '-' exactly as AsString returns
                     // them.
-                    string mac_address_one = ((IAttribute)ramConfiguration.GetParameter(@"MAC1").GetAttribute("Value")).AsString();
-                    string mac_address_two = ((IAttribute)ramConfiguration.GetParameter(@"MAC2").GetAttribute("Value")).AsString();
-                    string mac_address_three = ((IAttribute)ramConfiguration.GetParameter(@"MAC3").GetAttribute("Value")).AsString();
+                    string mac_address_one = ramConfiguration.GetParameter(@"MAC1").GetAttribute("Value").AsString();
+                    string mac_address_two = ramConfiguration.GetParameter(@"MAC2").GetAttribute("Value").AsString();
+                    string mac_address_three = ramConfiguration.GetParameter(@"MAC3").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "MACAddress", Resource.MACAddress,
                         String.Format("{0}-{1}-{2}", mac_address_one, mac_address_two, mac_address_three));
                     WriteGroupTableEnd(xmlWriter);
@@ -697,10 +697,10 @@ namespace RsxDtm.OB.DeviceServices
         {
             WriteGroupTable(xmlWriter, Resource.WebAndEmailConfiguration, 0);
             #region Setting parameters info
-            string IP_ADL1 = ((IAttribute)ethernetConfiguration.GetParameter("IPMAIL_ADL1").GetAttribute("Value")).AsString();
-            string IP_ADL2 = ((IAttribute)ethernetConfiguration.GetParameter("IPMAIL_ADL2").GetAttribute("Value")).AsString();
-            string IP_ADL3 = ((IAttribute)ethernetConfiguration.GetParameter("IPMAIL_ADL3").GetAttribute("Value")).AsString();
-            string IP_ADL4 = ((IAttribute)ethernetConfiguration.GetParameter("IPMAIL_ADL4").GetAttribute("Value")).AsString();
+            string IP_ADL1 = ethernetConfiguration.GetParameter("IPMAIL_ADL1").GetAttribute("Value").AsString();
+            string IP_ADL2 = ethernetConfiguration.GetParameter("IPMAIL_ADL2").GetAttribute("Value").AsString();
+            string IP_ADL3 = ethernetConfiguration.GetParameter("IPMAIL_ADL3").GetAttribute("Value").AsString();
+            string IP_ADL4 = ethernetConfiguration.GetParameter("IPMAIL_ADL4").GetAttribute("Value").AsString();
             WriteParameter(xmlWriter, "emailserveripaddress", Resource.EmailIPServerAddress,
                 String.Format("{0}.{1}.{2}.{3}", IP_ADL4, IP_ADL1, IP_ADL2, IP_ADL3));
 
@@ -713,7 +713,7 @@ namespace RsxDtm.OB.DeviceServices
             // numeric.
             for (int i = 0; i < 85; i++)
             {
-                emailSourceVal = Convert.ToInt32(((IAttribute)ethernetConfiguration.GetParameter("ADDMAILEXP_" + i).GetAttribute("Value")).AsString());
+                emailSourceVal = Convert.ToInt32(ethernetConfiguration.GetParameter("ADDMAILEXP_" + i).GetAttribute("Value").AsString());
                 if (emailSourceVal != 0)
                 {
                     emailMsg.Append(((char)emailSourceVal).ToString());
@@ -727,7 +727,7 @@ namespace RsxDtm.OB.DeviceServices
             // the sender.
             for (int i = 0; i < 85; i++)
             {
-                emailSourceVal = Convert.ToInt32(((IAttribute)ethernetConfiguration.GetParameter("ADDMAILDEST_" + i).GetAttribute("Value")).AsString());
+                emailSourceVal = Convert.ToInt32(ethernetConfiguration.GetParameter("ADDMAILDEST_" + i).GetAttribute("Value").AsString());
                 if (emailSourceVal != 0)
                 {
                     emailMsg.Append(((char)emailSourceVal).ToString());
@@ -735,7 +735,7 @@ namespace RsxDtm.OB.DeviceServices
             }
             WriteParameter(xmlWriter, "emailDestination", Resource.EmailDestination, emailMsg.ToString());
 
-            string emailActivation = ((IAttribute)ethernetConfiguration.GetParameter("ACTMAIL").GetAttribute("Value")).AsDisplayedValue();
+            string emailActivation = ethernetConfiguration.GetParameter("ACTMAIL").GetAttribute("Value").AsDisplayedValue();
             WriteParameter(xmlWriter, "emailActivation", Resource.EmailActivation,
                 emailActivation);
             #endregion
@@ -757,10 +757,10 @@ namespace RsxDtm.OB.DeviceServices
             string esp = ReadESP(xmlWriter);
             WriteParameter(xmlWriter, "EMAIL_SETTING", Resource.EMAIL_SETTING, esp);
 
-            string IP_ADL1 = ((IAttribute)ethernetIPConfiguration.GetParameter("IPE1").GetAttribute("Value")).AsString();
-            string IP_ADL2 = ((IAttribute)ethernetIPConfiguration.GetParameter("IPE2").GetAttribute("Value")).AsString();
-            string IP_ADL3 = ((IAttribute)ethernetIPConfiguration.GetParameter("IPE3").GetAttribute("Value")).AsString();
-            string IP_ADL4 = ((IAttribute)ethernetIPConfiguration.GetParameter("IPE4").GetAttribute("Value")).AsString();
+            string IP_ADL1 = ethernetIPConfiguration.GetParameter("IPE1").GetAttribute("Value").AsString();
+            string IP_ADL2 = ethernetIPConfiguration.GetParameter("IPE2").GetAttribute("Value").AsString();
+            string IP_ADL3 = ethernetIPConfiguration.GetParameter("IPE3").GetAttribute("Value").AsString();
+            string IP_ADL4 = ethernetIPConfiguration.GetParameter("IPE4").GetAttribute("Value").AsString();
             // This uses the same order as the Ethernet e-mail server: IPE4 first, then IPE1, IPE2
             // and IPE3.
             WriteParameter(xmlWriter, "emailserveripaddress", Resource.EmailIPServerAddress,
@@ -771,7 +771,7 @@ namespace RsxDtm.OB.DeviceServices
             // AMD0..AMD84 hold one character code each. Zero codes are skipped.
             for (int i = 0; i < 85; i++)
             {
-                emailSourceVal = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter("AMD" + i).GetAttribute("Value")).AsString());
+                emailSourceVal = Convert.ToInt32(ethernetIPConfiguration.GetParameter("AMD" + i).GetAttribute("Value").AsString());
                 if (emailSourceVal != 0)
                 {
                     emailMsg.Append(((char)emailSourceVal).ToString());
@@ -784,7 +784,7 @@ namespace RsxDtm.OB.DeviceServices
             // AME0..AME84 are decoded the same way as AMD.
             for (int i = 0; i < 85; i++)
             {
-                emailSourceVal = Convert.ToInt32(((IAttribute)ethernetIPConfiguration.GetParameter("AME" + i).GetAttribute("Value")).AsString());
+                emailSourceVal = Convert.ToInt32(ethernetIPConfiguration.GetParameter("AME" + i).GetAttribute("Value").AsString());
                 if (emailSourceVal != 0)
                 {
                     emailMsg.Append(((char)emailSourceVal).ToString());
@@ -824,17 +824,17 @@ namespace RsxDtm.OB.DeviceServices
                     // EtherNet/IP slots NCA1..NCA8 hold a numeric address, which is compared with
                     // each RAM parameter's mbAddress. Every RAM parameter must carry mbAddress.
                     // Each slot scans the whole RAM configuration, and the last match wins.
-                    address = Convert.ToUInt16(((IAttribute)parameter.GetAttribute("mbAddress")).AsObject());
-                    if (Convert.ToInt32((ramConfiguration.GetParameter("NCA" + i).GetAttribute("Value") as IAttribute).AsString()) == address)
+                    address = Convert.ToUInt16(parameter.GetAttribute("mbAddress").AsObject());
+                    if (Convert.ToInt32(ramConfiguration.GetParameter("NCA" + i).GetAttribute("Value").AsString()) == address)
                     {
-                        mnemo = ((IAttribute)parameter.GetAttribute("Mnemo")).AsString();
-                        longLabel = (parameter.GetAttribute("LongLabel") != null) ? ((IAttribute)parameter.GetAttribute("LongLabel")).AsString() : string.Empty;
+                        mnemo = parameter.GetAttribute("Mnemo").AsString();
+                        longLabel = (parameter.GetAttribute("LongLabel") != null) ? parameter.GetAttribute("LongLabel").AsString() : string.Empty;
                     }
                 }
 
                 // The row value is "mnemonic - stored address - long label".
                 WriteParameter(xmlWriter, "NCA" + i, "NC" + i + " " + Resource.ScanOutput + i,
-                    mnemo + " - " + (ramConfiguration.GetParameter("NCA" + i).GetAttribute("Value") as IAttribute).AsString() + " - " + longLabel);
+                    mnemo + " - " + ramConfiguration.GetParameter("NCA" + i).GetAttribute("Value").AsString() + " - " + longLabel);
             }
 
             WriteGroupTableEnd(xmlWriter);
@@ -851,18 +851,18 @@ namespace RsxDtm.OB.DeviceServices
                 mnemo = longLabel = string.Empty;
                 foreach (IParameter parameter in ramConfiguration.GetParameters())
                 {
-                    address = Convert.ToUInt16(((IAttribute)parameter.GetAttribute("mbAddress")).AsObject());
+                    address = Convert.ToUInt16(parameter.GetAttribute("mbAddress").AsObject());
                     // Input slots NMA1..NMA8 are matched by address in the same way as the
                     // outputs.
-                    if (Convert.ToInt32((ramConfiguration.GetParameter("NMA" + i).GetAttribute("Value") as IAttribute).AsString()) == address)
+                    if (Convert.ToInt32(ramConfiguration.GetParameter("NMA" + i).GetAttribute("Value").AsString()) == address)
                     {
-                        mnemo = ((IAttribute)parameter.GetAttribute("Mnemo")).AsString();
-                        longLabel = (parameter.GetAttribute("LongLabel") != null) ? ((IAttribute)parameter.GetAttribute("LongLabel")).AsString() : string.Empty;
+                        mnemo = parameter.GetAttribute("Mnemo").AsString();
+                        longLabel = (parameter.GetAttribute("LongLabel") != null) ? parameter.GetAttribute("LongLabel").AsString() : string.Empty;
                     }
                 }
 
                 WriteParameter(xmlWriter, "NMA" + i, "NM" + i + " " + Resource.ScanInput + i,
-                    mnemo + " - " + (ramConfiguration.GetParameter("NMA" + i).GetAttribute("Value") as IAttribute).AsString() + " - " + longLabel);
+                    mnemo + " - " + ramConfiguration.GetParameter("NMA" + i).GetAttribute("Value").AsString() + " - " + longLabel);
             }
 
             WriteGroupTableEnd(xmlWriter);
@@ -880,7 +880,7 @@ namespace RsxDtm.OB.DeviceServices
             WriteGroupTable(xmlWriter, Resource.IOScanningInformation, 0);
             // The displayed value must be numeric text: 0 prints NO and 1 prints YES. Other
             // numbers print as the number, and non-numeric text throws FormatException.
-            string iosact = ((IAttribute)ethernetConfiguration.GetParameter("IOSACT").GetAttribute("Value")).AsDisplayedValue();
+            string iosact = ethernetConfiguration.GetParameter("IOSACT").GetAttribute("Value").AsDisplayedValue();
             iosact = ((NoYes)Convert.ToInt32(iosact)).ToString();
             WriteParameter(xmlWriter, "EnableIOScan", Resource.EnableIOScan, iosact);
             WriteGroupTable(xmlWriter, Resource.OutputScanning, 0);
@@ -894,17 +894,17 @@ namespace RsxDtm.OB.DeviceServices
                 address = 0; longLabel = string.Empty;
                 foreach (IParameter parameter in ramConfiguration.GetParameters())
                 {
-                    mnemo = ((IAttribute)parameter.GetAttribute("Mnemo")).AsString();
+                    mnemo = parameter.GetAttribute("Mnemo").AsString();
                     // Each Ethernet slot holds a mnemonic, which is compared with every RAM
                     // parameter's Mnemo; the last match wins. Every RAM parameter must carry
                     // Mnemo, and the address is 0 when mbAddress is missing.
-                    if (((IAttribute)ethernetConfiguration.GetParameter("IOAO" + i).GetAttribute("Value")).AsString() == mnemo)
+                    if (ethernetConfiguration.GetParameter("IOAO" + i).GetAttribute("Value").AsString() == mnemo)
                     {
-                        address = (parameter.GetAttribute("mbAddress") != null) ? Convert.ToUInt16(((IAttribute)parameter.GetAttribute("mbAddress")).AsObject()) : (ushort)0;
-                        longLabel = (parameter.GetAttribute("LongLabel") != null) ? ((IAttribute)parameter.GetAttribute("LongLabel")).AsString() : string.Empty;
+                        address = (parameter.GetAttribute("mbAddress") != null) ? Convert.ToUInt16(parameter.GetAttribute("mbAddress").AsObject()) : (ushort)0;
+                        longLabel = (parameter.GetAttribute("LongLabel") != null) ? parameter.GetAttribute("LongLabel").AsString() : string.Empty;
                     }
                 }
-                string parameterVal = (ethernetConfiguration.GetParameter("IOAO" + i).GetAttribute("Value") != null) ? ((IAttribute)ethernetConfiguration.GetParameter("IOAO" + i).GetAttribute("Value")).AsString() : string.Empty;
+                string parameterVal = (ethernetConfiguration.GetParameter("IOAO" + i).GetAttribute("Value") != null) ? ethernetConfiguration.GetParameter("IOAO" + i).GetAttribute("Value").AsString() : string.Empty;
                 // A blank slot (null, empty or a single space) prints as " - 0 - ". Otherwise the
                 // row is "value - address - label", for example "ABC - 8501 - Label".
                 if (String.IsNullOrEmpty(parameterVal) || parameterVal == " ")
@@ -926,16 +926,16 @@ namespace RsxDtm.OB.DeviceServices
                 address = 0; longLabel = string.Empty;
                 foreach (IParameter parameter in ramConfiguration.GetParameters())
                 {
-                    mnemo = ((IAttribute)parameter.GetAttribute("Mnemo")).AsString();
+                    mnemo = parameter.GetAttribute("Mnemo").AsString();
                     // Input slots IOAI1..IOAI10 are matched by mnemonic in the same way as the
                     // outputs.
-                    if (((IAttribute)ethernetConfiguration.GetParameter("IOAI" + i).GetAttribute("Value")).AsString() == mnemo)
+                    if (ethernetConfiguration.GetParameter("IOAI" + i).GetAttribute("Value").AsString() == mnemo)
                     {
-                        address = (parameter.GetAttribute("mbAddress") != null) ? Convert.ToUInt16(((IAttribute)parameter.GetAttribute("mbAddress")).AsObject()) : (ushort)0;
-                        longLabel = (parameter.GetAttribute("LongLabel") != null) ? ((IAttribute)parameter.GetAttribute("LongLabel")).AsString() : string.Empty;
+                        address = (parameter.GetAttribute("mbAddress") != null) ? Convert.ToUInt16(parameter.GetAttribute("mbAddress").AsObject()) : (ushort)0;
+                        longLabel = (parameter.GetAttribute("LongLabel") != null) ? parameter.GetAttribute("LongLabel").AsString() : string.Empty;
                     }
                 }
-                string parameterVal = (ethernetConfiguration.GetParameter("IOAI" + i).GetAttribute("Value") != null) ? ((IAttribute)ethernetConfiguration.GetParameter("IOAI" + i).GetAttribute("Value")).AsString() : string.Empty;
+                string parameterVal = (ethernetConfiguration.GetParameter("IOAI" + i).GetAttribute("Value") != null) ? ethernetConfiguration.GetParameter("IOAI" + i).GetAttribute("Value").AsString() : string.Empty;
                 // A blank input slot prints address 0 and no label.
                 if (String.IsNullOrEmpty(parameterVal) || parameterVal == " ")
                 {
@@ -960,7 +960,7 @@ namespace RsxDtm.OB.DeviceServices
         private string ReadESP(XmlTextWriter xmlWriter)
         {
             string paramVal = string.Empty;
-            int esp = Convert.ToInt32((ethernetIPConfiguration.GetParameter("ESP").GetAttribute("Value") as IAttribute).AsString());
+            int esp = Convert.ToInt32(ethernetIPConfiguration.GetParameter("ESP").GetAttribute("Value").AsString());
             // ESP is a bit field. It is turned into binary text padded to at least four digits and
             // then reversed, so temp[0] is bit 0. ESP 5 gives "101", then "0101", then reversed
             // "1010": fault YES, warning NO, event YES, card NO. Only the low four bits are read.
@@ -986,7 +986,7 @@ namespace RsxDtm.OB.DeviceServices
         private string ReadEWE(XmlTextWriter xmlWriter)
         {
             string paramVal = string.Empty;
-            int esp = Convert.ToInt32((ethernetIPConfiguration.GetParameter("EWE").GetAttribute("Value") as IAttribute).AsString());
+            int esp = Convert.ToInt32(ethernetIPConfiguration.GetParameter("EWE").GetAttribute("Value").AsString());
             // EWE uses bit 0 for web and bit 1 for e-mail. EWE 2 gives "10", reversed "01": web
             // NO, e-mail YES. Only the low two bits are read.
             string binVal = Convert.ToString(esp, 2).PadLeft(2, '0');
@@ -1009,30 +1009,30 @@ namespace RsxDtm.OB.DeviceServices
             WriteGroupTable(xmlWriter, Resource.FDRConfiguration, 0);
 
             #region Setting parameters info
-            string enableFDR = ((IAttribute)ethernetConfiguration.GetParameter("FDRVAL").GetAttribute("Value")).AsDisplayedValue();
+            string enableFDR = ethernetConfiguration.GetParameter("FDRVAL").GetAttribute("Value").AsDisplayedValue();
             WriteParameter(xmlWriter, "EnableFDR", Resource.Fastdrivereplacement,
                 enableFDR);
-            string fdrlclVal = ((IAttribute)ethernetConfiguration.GetParameter("FDRLCL").GetAttribute("Value")).AsDisplayedValue();
+            string fdrlclVal = ethernetConfiguration.GetParameter("FDRLCL").GetAttribute("Value").AsDisplayedValue();
             WriteParameter(xmlWriter, "localConfig", Resource.FDRLocalConfiguration,
                 fdrlclVal);
-            string file_fault = ((IAttribute)ethernetConfiguration.GetParameter("FDR_FDFT").GetAttribute("Value")).AsDisplayedValue();
+            string file_fault = ethernetConfiguration.GetParameter("FDR_FDFT").GetAttribute("Value").AsDisplayedValue();
             WriteParameter(xmlWriter, "fileFault", Resource.FDRFileFault,
                 file_fault);
-            string auto_Save = ((IAttribute)ethernetConfiguration.GetParameter("FDR_AUTOS").GetAttribute("Value")).AsDisplayedValue();
+            string auto_Save = ethernetConfiguration.GetParameter("FDR_AUTOS").GetAttribute("Value").AsDisplayedValue();
             WriteParameter(xmlWriter, "autoSave", Resource.FDRAutoSaving,
                 auto_Save);
-            string fdr_val = ((IAttribute)ethernetConfiguration.GetParameter("FDR_ACTION").GetAttribute("Value")).AsDisplayedValue();
+            string fdr_val = ethernetConfiguration.GetParameter("FDR_ACTION").GetAttribute("Value").AsDisplayedValue();
             WriteParameter(xmlWriter, "fdrAction", Resource.FDRAction,
                 fdr_val);
-            string ip_one = ((IAttribute)ethernetConfiguration.GetParameter("FDR1").GetAttribute("Value")).AsString();
-            string ip_two = ((IAttribute)ethernetConfiguration.GetParameter("FDR2").GetAttribute("Value")).AsString();
-            string ip_three = ((IAttribute)ethernetConfiguration.GetParameter("FDR3").GetAttribute("Value")).AsString();
-            string ip_four = ((IAttribute)ethernetConfiguration.GetParameter("FDR4").GetAttribute("Value")).AsString();
+            string ip_one = ethernetConfiguration.GetParameter("FDR1").GetAttribute("Value").AsString();
+            string ip_two = ethernetConfiguration.GetParameter("FDR2").GetAttribute("Value").AsString();
+            string ip_three = ethernetConfiguration.GetParameter("FDR3").GetAttribute("Value").AsString();
+            string ip_four = ethernetConfiguration.GetParameter("FDR4").GetAttribute("Value").AsString();
             // FDR4 is printed first, then FDR1..FDR3. The RSTP table prints its FDR server address
             // in the stored order FDR1..FDR4 instead.
             WriteParameter(xmlWriter, "fdrserveripaddress", Resource.FDRServerIPAddress,
                 String.Format("{0}.{1}.{2}.{3}", ip_four, ip_one, ip_two, ip_three));
-            string fdr_state = ((IAttribute)ethernetConfiguration.GetParameter("FDR_STATE").GetAttribute("Value")).AsDisplayedValue();
+            string fdr_state = ethernetConfiguration.GetParameter("FDR_STATE").GetAttribute("Value").AsDisplayedValue();
             WriteParameter(xmlWriter, "fdrState", Resource.FDRState,
                 fdr_state);
             #endregion

@@ -238,9 +238,9 @@ namespace RsxDtm.OB.DeviceServices
                     WriteParameter(xmlWriter, "masterIPAddress", Resource.IPMaster,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));                    
                     // The timeout setting is printed as its raw stored value.
-                    string EnableCommadTimeout = ethernetConfiguration.GetParameter(@"MBU_TOUT").GetAttribute("Value").AsString();
+                    string enableCommandTimeout = ethernetConfiguration.GetParameter(@"MBU_TOUT").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "EnableCommandTimeout", Resource.EnableCommandTimeout,
-                        EnableCommadTimeout);
+                        enableCommandTimeout);
                     WriteGroupTableEnd(xmlWriter);
                     WriteGroupTableEnd(xmlWriter);
 
@@ -287,8 +287,8 @@ namespace RsxDtm.OB.DeviceServices
                     // This uses the same offset of 1 as the rate above. Only the lowest bit of
                     // (RDS - 1) is kept, so the result is always Full or Half.
                     WriteParameter(xmlWriter, "DUPLEX_MODE", Resource.DUPLEX_MODE, ((DuplexMode)((speed_duplex - 1) & 1)).ToString());
-                    string ip_mode = ethernetIPConfiguration.GetParameter(@"IPM").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "IP_MODE", Resource.IP_MODE, ip_mode);
+                    string value = ethernetIPConfiguration.GetParameter(@"IPM").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "IP_MODE", Resource.IP_MODE, value);
 
                     // The IP configuration group is opened inside the EtherNet/IP settings group.
                     WriteGroupTable(xmlWriter, Resource.IPConfig, 1);
@@ -312,10 +312,10 @@ namespace RsxDtm.OB.DeviceServices
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
 
                     //Enable Web/email is included in EIP.
-                    ip_mode = ethernetIPConfiguration.GetParameter(@"EWE").GetAttribute("Value").AsString();
+                    value = ethernetIPConfiguration.GetParameter(@"EWE").GetAttribute("Value").AsString();
                     // This prints the raw EWE value as stored. The web and e-mail group later
                     // decodes the same parameter bit by bit.
-                    WriteParameter(xmlWriter, "SERVICES_EWE", Resource.SERVICES_EWE, ip_mode);
+                    WriteParameter(xmlWriter, "SERVICES_EWE", Resource.SERVICES_EWE, value);
 
                     string devicename = ReadDeviceName();
                     WriteParameter(xmlWriter, "devicename", Resource.Devicename,
@@ -375,18 +375,18 @@ namespace RsxDtm.OB.DeviceServices
                     string devicename = ReadDeviceName();
                     WriteParameter(xmlWriter, "devicename", Resource.Devicename,
                         devicename);
-                    string speed_duplex = ethernetRSTPConfiguration.GetParameter(@"RDS").GetAttribute("Value").AsString();
+                    string value = ethernetRSTPConfiguration.GetParameter(@"RDS").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "RDS", Resource.RDS,
-                        speed_duplex);
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"RDSR").GetAttribute("Value").AsString();
+                        value);
+                    value = ethernetRSTPConfiguration.GetParameter(@"RDSR").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "RDSR", Resource.RDSR,
-                        speed_duplex);
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"ETHM").GetAttribute("Value").AsString();
+                        value);
+                    value = ethernetRSTPConfiguration.GetParameter(@"ETHM").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "ETHM", Resource.ETHM,
-                        speed_duplex);
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"IPM").GetAttribute("Value").AsString();
+                        value);
+                    value = ethernetRSTPConfiguration.GetParameter(@"IPM").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "IP_MODE", Resource.IP_MODE,
-                        speed_duplex);
+                        value);
                     string ip_one = ethernetRSTPConfiguration.GetParameter(@"EIP1").GetAttribute("Value").AsString();
                     string ip_two = ethernetRSTPConfiguration.GetParameter(@"EIP2").GetAttribute("Value").AsString();
                     string ip_three = ethernetRSTPConfiguration.GetParameter(@"EIP3").GetAttribute("Value").AsString();
@@ -405,27 +405,27 @@ namespace RsxDtm.OB.DeviceServices
                     ip_four = ethernetRSTPConfiguration.GetParameter(@"EIP_G4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "gatewayaddress", Resource.Gatewayaddress,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_ACTION").GetAttribute("Value").AsString();
+                    value = ethernetRSTPConfiguration.GetParameter(@"FDR_ACTION").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDR_ACTION", Resource.FDRAction,
-                        speed_duplex);
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_ASTIM").GetAttribute("Value").AsString();
+                        value);
+                    value = ethernetRSTPConfiguration.GetParameter(@"FDR_ASTIM").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDRT", Resource.FDRT,
-                        speed_duplex);
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"EWE").GetAttribute("Value").AsString();
+                        value);
+                    value = ethernetRSTPConfiguration.GetParameter(@"EWE").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "SERVICES_EWE", Resource.SERVICES_EWE,
-                        speed_duplex);
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDRVAL").GetAttribute("Value").AsString();
+                        value);
+                    value = ethernetRSTPConfiguration.GetParameter(@"FDRVAL").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDR_VALIDATION", Resource.FDR_VALIDATION,
-                        speed_duplex);
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_AUTOS").GetAttribute("Value").AsString();
+                        value);
+                    value = ethernetRSTPConfiguration.GetParameter(@"FDR_AUTOS").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDR_AUTOSAVE", Resource.FDRAutoSaving,
-                        speed_duplex);
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_FDFT").GetAttribute("Value").AsString();
+                        value);
+                    value = ethernetRSTPConfiguration.GetParameter(@"FDR_FDFT").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "FDR_FILEERROR", Resource.FDR_FILEERROR,
-                        speed_duplex);
-                    speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDRLCL").GetAttribute("Value").AsString();
+                        value);
+                    value = ethernetRSTPConfiguration.GetParameter(@"FDRLCL").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "ETHERNET_LOCAL_CONFIG", Resource.FDRLCL,
-                        speed_duplex);
+                        value);
                     WriteGroupTableEnd(xmlWriter);                    
                     
                     WriteGroupTable(xmlWriter, Resource.EthernetRSTPMonitoringParameters, 0);
@@ -434,39 +434,39 @@ namespace RsxDtm.OB.DeviceServices
                     IParameter param = ethernetRSTPConfiguration.GetParameter("ARD");
                     if (param != null)
                     {
-                        speed_duplex = ethernetRSTPConfiguration.GetParameter(@"ARD").GetAttribute("Value").AsString();
+                        value = ethernetRSTPConfiguration.GetParameter(@"ARD").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "ARD", Resource.ARD,
-                            speed_duplex);
+                            value);
                     }
                     param = ethernetRSTPConfiguration.GetParameter("ARDR");
                     if (param != null)
                     {
-                        speed_duplex = ethernetRSTPConfiguration.GetParameter(@"ARDR").GetAttribute("Value").AsString();
+                        value = ethernetRSTPConfiguration.GetParameter(@"ARDR").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "ARDR", Resource.ARDR,
-                            speed_duplex);
+                            value);
                     }
                     param = ethernetRSTPConfiguration.GetParameter("CIO3");
                     if (param != null)
                     {
                         // Existence is checked in the RSTP configuration, but the value is read
                         // from the RAM configuration. Both must define CIO3 for the row to print.
-                        speed_duplex = ramConfiguration.GetParameter(@"CIO3").GetAttribute("Value").AsString();
+                        value = ramConfiguration.GetParameter(@"CIO3").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "CIO3", Resource.CIO3,
-                            speed_duplex);
+                            value);
                     }
                     param = ethernetRSTPConfiguration.GetParameter("FDR_STATE");
                     if (param != null)
                     {
-                        speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_STATE").GetAttribute("Value").AsString();
+                        value = ethernetRSTPConfiguration.GetParameter(@"FDR_STATE").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "FDR_STATE", Resource.FDR_STATE,
-                            speed_duplex);
+                            value);
                     }
                     param = ethernetRSTPConfiguration.GetParameter("FDR_ERROR");
                     if (param != null)
                     {
-                        speed_duplex = ethernetRSTPConfiguration.GetParameter(@"FDR_ERROR").GetAttribute("Value").AsString();
+                        value = ethernetRSTPConfiguration.GetParameter(@"FDR_ERROR").GetAttribute("Value").AsString();
                         WriteParameter(xmlWriter, "FDR_ERROR", Resource.FDR_ERROR,
-                            speed_duplex);
+                            value);
                     }
                     // AsHexString output is upper-cased and the six parts are joined with '-'.
                     string mac_address_one = ethernetRSTPConfiguration.GetParameter(@"MAC1").GetAttribute("Value").AsHexString().ToUpperInvariant();
@@ -513,8 +513,8 @@ namespace RsxDtm.OB.DeviceServices
                         devicename);
                     // Profinet values come from the drive's RAM configuration, not the
                     // option-board model, which is why this method tests DeviceModel.
-                    string ip_mode = ramConfiguration.GetParameter(@"IPM").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "IP_MODE", Resource.IP_MODE, ip_mode);
+                    string value = ramConfiguration.GetParameter(@"IPM").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "IP_MODE", Resource.IP_MODE, value);
                     string ip_one = ramConfiguration.GetParameter(@"IPC1").GetAttribute("Value").AsString();
                     string ip_two = ramConfiguration.GetParameter(@"IPC2").GetAttribute("Value").AsString();
                     string ip_three = ramConfiguration.GetParameter(@"IPC3").GetAttribute("Value").AsString();
@@ -533,29 +533,29 @@ namespace RsxDtm.OB.DeviceServices
                     ip_four = ramConfiguration.GetParameter(@"IPG4").GetAttribute("Value").AsString();
                     WriteParameter(xmlWriter, "gatewayaddress", Resource.Gatewayaddress,
                         String.Format("{0}.{1}.{2}.{3}", ip_one, ip_two, ip_three, ip_four));
-                    ip_mode = ramConfiguration.GetParameter(@"IPAT").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "IPAR_TIMER_SETTING", Resource.IPAR_TIMER_SETTING, ip_mode);
-                    ip_mode = ramConfiguration.GetParameter(@"EWE").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "SERVICES_EWE", Resource.SERVICES_EWE, ip_mode);
-                    ip_mode = ramConfiguration.GetParameter(@"IPAV").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "IPAR_SERVICE", Resource.IPAR_SERVICE, ip_mode);
-                    ip_mode = ramConfiguration.GetParameter(@"IPAS").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "AUTOSAVE_SERVICE", Resource.AUTOSAVE_SERVICE, ip_mode);
-                    ip_mode = ramConfiguration.GetParameter(@"ICFG").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "SERVER_CONFIG", Resource.SERVER_CONFIG, ip_mode);
-                    ip_mode = ramConfiguration.GetParameter(@"IPAF").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "FAULT_MGMNT", Resource.FAULT_MGMNT, ip_mode);
+                    value = ramConfiguration.GetParameter(@"IPAT").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "IPAR_TIMER_SETTING", Resource.IPAR_TIMER_SETTING, value);
+                    value = ramConfiguration.GetParameter(@"EWE").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "SERVICES_EWE", Resource.SERVICES_EWE, value);
+                    value = ramConfiguration.GetParameter(@"IPAV").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "IPAR_SERVICE", Resource.IPAR_SERVICE, value);
+                    value = ramConfiguration.GetParameter(@"IPAS").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "AUTOSAVE_SERVICE", Resource.AUTOSAVE_SERVICE, value);
+                    value = ramConfiguration.GetParameter(@"ICFG").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "SERVER_CONFIG", Resource.SERVER_CONFIG, value);
+                    value = ramConfiguration.GetParameter(@"IPAF").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "FAULT_MGMNT", Resource.FAULT_MGMNT, value);
                     WriteGroupTableEnd(xmlWriter);
 
                     WriteGroupTable(xmlWriter, Resource.ProfinetMonitoringParameters, 0);
-                    ip_mode = ramConfiguration.GetParameter(@"IPAE").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "IPAR_STATUS", Resource.IPAR_STATUS, ip_mode);
-                    ip_mode = ramConfiguration.GetParameter(@"IPAD").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "IPAR_ERROR", Resource.IPAR_ERROR, ip_mode);
-                    ip_mode = ramConfiguration.GetParameter(@"PRFL").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "IPAR_PROFILE", Resource.IPAR_PROFILE, ip_mode);
-                    ip_mode = ramConfiguration.GetParameter(@"ERR").GetAttribute("Value").AsString();
-                    WriteParameter(xmlWriter, "ETHERNET_ERROR", Resource.ETHERNET_ERROR, ip_mode);
+                    value = ramConfiguration.GetParameter(@"IPAE").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "IPAR_STATUS", Resource.IPAR_STATUS, value);
+                    value = ramConfiguration.GetParameter(@"IPAD").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "IPAR_ERROR", Resource.IPAR_ERROR, value);
+                    value = ramConfiguration.GetParameter(@"PRFL").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "IPAR_PROFILE", Resource.IPAR_PROFILE, value);
+                    value = ramConfiguration.GetParameter(@"ERR").GetAttribute("Value").AsString();
+                    WriteParameter(xmlWriter, "ETHERNET_ERROR", Resource.ETHERNET_ERROR, value);
                     // Only three parts are printed, joined with '-' exactly as AsString returns
                     // them.
                     string mac_address_one = ramConfiguration.GetParameter(@"MAC1").GetAttribute("Value").AsString();
@@ -986,10 +986,10 @@ namespace RsxDtm.OB.DeviceServices
         private string ReadEWE(XmlTextWriter xmlWriter)
         {
             string paramVal = string.Empty;
-            int esp = Convert.ToInt32(ethernetIPConfiguration.GetParameter("EWE").GetAttribute("Value").AsString());
+            int ewe = Convert.ToInt32(ethernetIPConfiguration.GetParameter("EWE").GetAttribute("Value").AsString());
             // EWE uses bit 0 for web and bit 1 for e-mail. EWE 2 gives "10", reversed "01": web
             // NO, e-mail YES. Only the low two bits are read.
-            string binVal = Convert.ToString(esp, 2).PadLeft(2, '0');
+            string binVal = Convert.ToString(ewe, 2).PadLeft(2, '0');
             char[] temp = binVal.ToCharArray();
             Array.Reverse(temp);
             WriteParameter(xmlWriter, "EnableWeb", Resource.EnableWeb, ((NoYes)Convert.ToInt32(temp[0].ToString())).ToString());

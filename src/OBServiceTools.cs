@@ -136,9 +136,7 @@ namespace RsxDtm.OB.DeviceServices
 			// The domain id is prefixed to the formatted path. The call throws when the path does
 			// not exist, so callers get no null for a missing attribute.
 			IAttribute attribute = ElementPath.GetExistingAttribute(domainId + path, device.Kernel);
-			object value = attribute.AsObject();
-
-			return value;
+			return attribute.AsObject();
 		}
 
 
@@ -191,13 +189,13 @@ namespace RsxDtm.OB.DeviceServices
 		public void Connect()
 		{
 			object[] results = null;
-			string idProtoco = ProtocolsManager.GetWorkingPhysicalProtocol();
+			string protocolId = ProtocolsManager.GetWorkingPhysicalProtocol();
 			
 			String ip = null;
 			// The default Modbus TCP port is used only when the connection info does not supply
 			// one. On serial links it is not used.
 			ushort port = 502;
-			if (idProtoco == _ModbusTCPId)
+			if (protocolId == _ModbusTCPId)
 			{
 				// get the address for IP
 				object[] connectionDatas = ProtocolsManager.GetUserConnectionInfoAsObjects();
@@ -228,11 +226,11 @@ namespace RsxDtm.OB.DeviceServices
         public void ConnectForATVIMC()
         {
             object[] results = null;
-            string idProtoco = ProtocolsManager.GetWorkingPhysicalProtocol();
+            string protocolId = ProtocolsManager.GetWorkingPhysicalProtocol();
 
             String ip = null;
             ushort port = 502;
-            if (idProtoco == _ModbusTCPId)
+            if (protocolId == _ModbusTCPId)
             {
                 // get the address for IP
                 object[] connectionDatas = ProtocolsManager.GetUserConnectionInfoAsObjects();
@@ -244,11 +242,11 @@ namespace RsxDtm.OB.DeviceServices
 
                 // This variant always addresses DEFAULT_SLAVE_ADDRESS_APP (0xfc) and does not read
                 // the address from the drive parameters.
-                results = ProtocolsManager.Connect(ip, port, 0xfc, TIME_OUT);
+                results = ProtocolsManager.Connect(ip, port, DEFAULT_SLAVE_ADDRESS_APP, TIME_OUT);
             }
             else
             {
-                results = ProtocolsManager.Connect(0xfc, TIME_OUT);
+                results = ProtocolsManager.Connect(DEFAULT_SLAVE_ADDRESS_APP, TIME_OUT);
             }
 
             if ((results != null) && (results.Length > 0))
@@ -259,22 +257,20 @@ namespace RsxDtm.OB.DeviceServices
 
         public bool IsConnectionLost()
         {
-            bool conectionLost = false;
-            conectionLost = ProtocolsManager.IsInTimeout();
-            return conectionLost;
+            return ProtocolsManager.IsInTimeout();
         }
 
         IAttribute optionBoardConnectIDAttribute = null;
 
-        private bool RetreiveConnectionStatus()
+        private bool RetrieveConnectionStatus()
         {
             bool retStatus = false;
-            string domainID = this.device.Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
+            string extraDataElementId = this.device.Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
             string connectionStatusAttribute = "MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value";
             string optionBoardConnectIDAttributePath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#optionBoardConnectedID";
 
 
-            ParametersManagerBrick abstractElementBrick = this.device.Kernel.ElementsProvider.GetElement<ParametersManagerBrick>(domainID);
+            ParametersManagerBrick abstractElementBrick = this.device.Kernel.ElementsProvider.GetElement<ParametersManagerBrick>(extraDataElementId);
 
             //Attribute of Connection status
             IAttribute attribute = (IAttribute)abstractElementBrick.GetElement(connectionStatusAttribute);
@@ -339,8 +335,7 @@ namespace RsxDtm.OB.DeviceServices
 		public bool LaunchTransfer(String groupId, bool upload)
 		{
 			bool success = false;
-            bool connectionStatus = false;
-            connectionStatus = RetreiveConnectionStatus();
+            bool connectionStatus = RetrieveConnectionStatus();
             
             if (connectionStatus)
             {
@@ -508,7 +503,7 @@ namespace RsxDtm.OB.DeviceServices
                     currentAddress++;
                 }
 
-                downloadResult = WriteMultipleParameters((ushort)address, values);
+                downloadResult = WriteMultipleParameters(address, values);
             }
             catch (Exception exep)
             {
@@ -710,16 +705,14 @@ namespace RsxDtm.OB.DeviceServices
 		{
 			IAttribute mbAddressAttribute = param.GetAttribute("mbAddress");
 			// Convert.ToUInt16 throws if the address is outside 0..65535.
-			ushort mbAddress = Convert.ToUInt16(mbAddressAttribute.AsObject());
-			return (mbAddress);
+			return Convert.ToUInt16(mbAddressAttribute.AsObject());
 		}
 
 		public static ushort _GetParameterValue(IParameter param)
 		{
 			IAttribute value = param.GetAttribute("Value");
             // This uses the same 16-bit truncation as the block download.
-            ushort ret = (ushort)Convert.ToInt32(value.AsObject());
-			return (ret);
+            return (ushort)Convert.ToInt32(value.AsObject());
 		}
 
 		private static int CompareByMBAddress(IParameter param1, IParameter param2)

@@ -1191,8 +1191,7 @@ namespace RsxDtm.OB.DeviceServices
             {
                 deviceName[i] = ReadUintValue("PAN" + i, out paramModifiedFs);
             }
-            string deviceNameStr = GetUintToString(deviceName);
-            return deviceNameStr;
+            return GetUintToString(deviceName);
         }
         #endregion
 
@@ -1213,9 +1212,7 @@ namespace RsxDtm.OB.DeviceServices
                     // Value must be a UInt16Attribute. Any other type leaves valueAttribute null,
                     // and the next line then throws.
                     UInt16Attribute valueAttribute = parameter.GetAttribute("Value") as UInt16Attribute;
-                    ushort parameterValue = valueAttribute.Value;
-
-                    return parameterValue;
+                    return valueAttribute.Value;
                 }
             }
             return 0;

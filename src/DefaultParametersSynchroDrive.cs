@@ -81,8 +81,7 @@ namespace RsxDtm.OB.DeviceServices
                 // Every parameter must carry an "editing" attribute; GetAttribute is used without
                 // a null check.
                 IAttribute isEditingAtt = param.GetAttribute("editing");
-                bool res = isEditingAtt.AsBoolean();
-                return res;
+                return isEditingAtt.AsBoolean();
             }
 
             public bool LaunchSynchro(IGroup rootGroup)

@@ -63,7 +63,7 @@ namespace RsxDtm.OB.DeviceServices
                 {
                     try
                     {
-                        res = myConnect.DownloadOneParameter((IParameter)param);
+                        res = myConnect.DownloadOneParameter(param);
                     }
                     finally
                     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace RsxDtm.OB.DeviceServices.Tests
 {
     /// <summary>
-    /// The rules, branches and error paths that the jobs rest on.
+    /// The rules, branches and error paths that the services rest on.
     /// </summary>
     public class RuleTests
     {
@@ -148,8 +148,8 @@ namespace RsxDtm.OB.DeviceServices.Tests
         {
             Bench bench = Bench.Sample();
 
-            Assert.Equal("Empty", (string)JobTests.Print(bench, null, true, "T", "EtherNetCustom", "R").Attribute("id"));
-            Assert.Equal("Empty", (string)JobTests.Print(bench, "Modbus").Attribute("id"));
+            Assert.Equal("Empty", (string)ServiceTests.Print(bench, null, true, "T", "EtherNetCustom", "R").Attribute("id"));
+            Assert.Equal("Empty", (string)ServiceTests.Print(bench, "Modbus").Attribute("id"));
         }
 
         [Fact]
@@ -161,13 +161,13 @@ namespace RsxDtm.OB.DeviceServices.Tests
             bench.Set(Bench.Board + "EthernetIP|PRM#ESP|ATB#Value", 10);
             bench.Set(Bench.Board + "EthernetIP|PRM#AMD1|ATB#Value", 0);
 
-            XElement table = JobTests.Print(bench, "EtherNetIPCustom");
+            XElement table = ServiceTests.Print(bench, "EtherNetIPCustom");
 
             Assert.Equal(new[] { "TenMBps", "Half", "YES", "NO", "NO", "YES", "NO", "YES", "00-80-F4-0A-00-01", "aarms@plant.example" },
                 Values(table, "DATA_RATE", "DUPLEX_MODE", "EnableWeb", "EnableEmail", "FAULT_OCCURS", "WARNING_OCCURS", "EVENT_OCCURS", "CARD_OCCURS", "MACAddress", "EMAIL_ADDRESS"));
-            Assert.Equal(new[] { "NC1 Scan output1", "CMD - 8501 - Command word" }, JobTests.Row(table, "NCA1"));
-            Assert.Equal(new[] { "NM2 Scan input2", "RFRD - 3202 - Output velocity" }, JobTests.Row(table, "NMA2"));
-            Assert.Equal(" - 0 - ", JobTests.Row(table, "NCA3")[1]);
+            Assert.Equal(new[] { "NC1 Scan output1", "CMD - 8501 - Command word" }, ServiceTests.Row(table, "NCA1"));
+            Assert.Equal(new[] { "NM2 Scan input2", "RFRD - 3202 - Output velocity" }, ServiceTests.Row(table, "NMA2"));
+            Assert.Equal(" - 0 - ", ServiceTests.Row(table, "NCA3")[1]);
         }
 
         [Fact]
@@ -180,7 +180,7 @@ namespace RsxDtm.OB.DeviceServices.Tests
             bench.Set(Bench.Board + "Ethernet|PRM#IOAI2|ATB#Value", " ");
             bench.Set(Bench.Board + "Ethernet|PRM#IOAO3|ATB#Value", "XYZ");
 
-            XElement table = JobTests.Print(bench, "EtherNetCustom");
+            XElement table = ServiceTests.Print(bench, "EtherNetCustom");
 
             Assert.Equal(new[] { "PU-STATION-07", "rive@plant.example", "NO", "CMD - 8501 - Command word", "XYZ - 0 - ", "  - 0 - ", "1.10.192.168" },
                 Values(table, "devicename", "emailFrom", "EnableIOScan", "IOAO1", "IOAO3", "IOAI2", "fdrserveripaddress"));
@@ -188,7 +188,7 @@ namespace RsxDtm.OB.DeviceServices.Tests
 
         private static string[] Values(XElement table, params string[] rowIds)
         {
-            return rowIds.Select(id => JobTests.Row(table, id)[1]).ToArray();
+            return rowIds.Select(id => ServiceTests.Row(table, id)[1]).ToArray();
         }
     }
 }

@@ -10,9 +10,9 @@ using Xunit;
 namespace RsxDtm.OB.DeviceServices.Tests
 {
     /// <summary>
-    /// One test a job of shared/JOBS.md, through the services as the frame creates and calls them.
+    /// One test a service, through the services as the frame creates and calls them.
     /// </summary>
-    public class JobTests
+    public class ServiceTests
     {
         [Theory]
         [InlineData("DownloadDevice", ProtocolsManagerBrick.ModbusSerialId)]

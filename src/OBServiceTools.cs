@@ -270,16 +270,16 @@ namespace RsxDtm.OB.DeviceServices
             string optionBoardConnectIDAttributePath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#optionBoardConnectedID";
 
 
-            ParametersManagerBrick abstractElementBrick = this.device.Kernel.ElementsProvider.GetElement<ParametersManagerBrick>(extraDataElementId);
+            ParametersManagerBrick extraDataBrick = this.device.Kernel.ElementsProvider.GetElement<ParametersManagerBrick>(extraDataElementId);
 
             //Attribute of Connection status
-            IAttribute attribute = (IAttribute)abstractElementBrick.GetElement(connectionStatusAttribute);
+            IAttribute attribute = (IAttribute)extraDataBrick.GetElement(connectionStatusAttribute);
 
             // The attribute is looked up once and cached for the lifetime of this instance. It is
             // seeded with the current connection id only on that first lookup.
             if (optionBoardConnectIDAttribute == null)
             {
-                optionBoardConnectIDAttribute = (IAttribute)abstractElementBrick.GetElement(optionBoardConnectIDAttributePath);
+                optionBoardConnectIDAttribute = (IAttribute)extraDataBrick.GetElement(optionBoardConnectIDAttributePath);
                 if (!(string.IsNullOrEmpty(this.connectionId)))
                 {
                     optionBoardConnectIDAttribute.ChangeFrom(this, this.connectionId);
